@@ -1,0 +1,64 @@
+using System;
+using System.Diagnostics;
+using global::Windows.ApplicationModel;
+using global::Windows.ApplicationModel.Activation;
+using global::Windows.UI.Xaml;
+using global::Windows.UI.Xaml.Controls;
+
+namespace OAuth20_MVVM
+{
+    public sealed partial class App : global::Windows.UI.Xaml.Application
+    {
+        public App()
+        {
+            this.InitializeComponent();
+
+            this.Suspending += OnSuspending;
+        }
+
+        protected override void OnLaunched(LaunchActivatedEventArgs e)
+        {
+            // Do not repeat app initialization when already running, just ensure that
+            // the window is active
+            if (global::System.Diagnostics.Debugger.IsAttached)
+            {
+                // Shows the frame-rate overlay only while a debugger is attached.
+                this.DebugSettings.EnableFrameRateCounter = true;
+            }
+
+            // A Frame already set as window content is reused, so relaunching keeps its pages.
+            Frame rootFrame = global::Windows.UI.Xaml.Window.Current.Content as Frame;
+            if (rootFrame == null)
+            {
+                rootFrame = new Frame();
+                rootFrame.CacheSize = 1;
+
+                global::Windows.UI.Xaml.Window.Current.Content = rootFrame;
+            }
+
+            if (rootFrame.Content == null)
+            {
+                // Navigate returns false when MainPage cannot be created, which is treated as
+                // fatal.
+                if (!rootFrame.Navigate(typeof(MainPage), e.Arguments))
+                {
+                    throw new Exception("Failed to create initial page");
+                }
+            }
+
+            global::Windows.UI.Xaml.Window.Current.Activate();
+        }
+
+        protected override void OnActivated(IActivatedEventArgs e)
+        {
+            global::Windows.UI.Xaml.Window.Current.Activate();
+        }
+
+        private void OnSuspending(object sender, SuspendingEventArgs e)
+        {
+            var deferral = e.SuspendingOperation.GetDeferral();
+            // The deferral is completed at once, so no state is saved on suspend.
+            deferral.Complete();
+        }
+    }
+}
