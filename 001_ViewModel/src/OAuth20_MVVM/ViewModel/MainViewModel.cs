@@ -6,9 +6,6 @@ using System.Linq;
 using System.Net.Http;
 using Windows.Security.Authentication.Web;
 using System.Threading.Tasks;
-using Windows.Storage;
-using Windows.UI.Popups;
-using Windows.UI.Xaml.Navigation;
 using Windows.ApplicationModel.Activation;
 
 namespace OAuth20_MVVM.ViewModel
