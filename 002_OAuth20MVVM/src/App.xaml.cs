@@ -51,6 +51,15 @@ namespace OAuth20_MVVM
 
         protected override void OnActivated(IActivatedEventArgs e)
         {
+            // The sign-in result goes to the shown page's view model.
+            var continuation = e as WebAuthenticationBrokerContinuationEventArgs;
+            var page = (global::Windows.UI.Xaml.Window.Current.Content as Frame)?.Content as Page;
+            var continuable = page?.DataContext as IWebAuthenticationContinuable;
+            if (continuation != null && continuable != null)
+            {
+                continuable.ContinueWebAuthentication(continuation);
+            }
+
             global::Windows.UI.Xaml.Window.Current.Activate();
         }
 

@@ -67,6 +67,14 @@ namespace OAuth20_MVVM.ViewModel
         }
 
         /// <summary>
+        /// Adresse du service Pocket (variable d'environnement POCKET_URL, sinon getpocket.com)
+        /// </summary>
+        public string PocketUrl
+        {
+            get { return Environment.GetEnvironmentVariable("POCKET_URL") ?? "https://getpocket.com"; }
+        }
+
+        /// <summary>
         /// Commande BindAble lanceant le processus d'authentification
         /// </summary>
         public RelayCommand AuthenticationCommand
@@ -131,7 +139,7 @@ namespace OAuth20_MVVM.ViewModel
         /// </summary>
         private async Task GetPocketCodeTask()
         {
-            using (var request = new HttpRequestMessage(HttpMethod.Post, new Uri("https://getpocket.com/v3/oauth/request")))
+            using (var request = new HttpRequestMessage(HttpMethod.Post, new Uri(PocketUrl + "/v3/oauth/request")))
             {
                 using (var client = new HttpClient())
                 {
@@ -157,7 +165,7 @@ namespace OAuth20_MVVM.ViewModel
         /// </summary>
         private void GetUserAuthorization()
         {
-            var authorizeURL = new Uri($"https://getpocket.com/auth/authorize?mobile=1&request_token={_code}&redirect_uri={WebAuthenticationBroker.GetCurrentApplicationCallbackUri()}");
+            var authorizeURL = new Uri($"{PocketUrl}/auth/authorize?mobile=1&request_token={_code}&redirect_uri={WebAuthenticationBroker.GetCurrentApplicationCallbackUri()}");
             // The app is suspended here; the result comes back through ContinueWebAuthentication,
             // not as a return value.
             WebAuthenticationBroker.AuthenticateAndContinue(authorizeURL);
@@ -168,7 +176,7 @@ namespace OAuth20_MVVM.ViewModel
         /// </summary>
         private async Task ConvertRequestToken()
         {
-            using (var request = new HttpRequestMessage(HttpMethod.Post, new Uri("https://getpocket.com/v3/oauth/authorize")))
+            using (var request = new HttpRequestMessage(HttpMethod.Post, new Uri(PocketUrl + "/v3/oauth/authorize")))
             {
                 using (var client = new HttpClient())
                 {
