@@ -48,7 +48,7 @@ namespace Pocket
                 context = listener.EndGetContext(result);
                 listener.BeginGetContext(Serve, null);
             }
-            catch (ObjectDisposedException)
+            catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException)
             {
                 return;
             }
