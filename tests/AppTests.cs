@@ -85,7 +85,10 @@ public sealed class AppTests : IDisposable
         Application.Start(p => new App());
 
         Continue(WebAuthenticationStatus.Success);
+        Assert.False(Main.Authenticated);
 
+        Environment.SetEnvironmentVariable("POCKET_URL", pocket.BaseAddress + "/down");
+        Tap("alice\n");
         Assert.False(Main.Authenticated);
     }
 }

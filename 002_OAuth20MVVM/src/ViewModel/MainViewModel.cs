@@ -100,8 +100,9 @@ namespace OAuth20_MVVM.ViewModel
             // The request code must be stored before the authorize address is built from it.
             await this.GetPocketCodeTask();
 
-            // Request user authorization.
-            this.GetUserAuthorization();
+            // Request user authorization; without a code (the request was refused), it is not asked.
+            if (this._code != null)
+                this.GetUserAuthorization();
         }
 
         /// <summary>
@@ -131,8 +132,8 @@ namespace OAuth20_MVVM.ViewModel
                     var queryString = await response.Content.ReadAsStringAsync();
 
                     // Takes the text after the first '=' as the code, so "code=abc" yields "abc";
-                    // a body without '=' throws IndexOutOfRangeException.
-                    this._code = queryString.Split('=')[1];
+                    // a refused request (bad key, server error) leaves no code.
+                    this._code = response.IsSuccessStatusCode ? queryString.Split('=')[1] : null;
                 }
             }
         }

@@ -131,7 +131,9 @@ namespace OAuth20_MVVM.ViewModel
         {
             // The code must be stored before the sign-in URL is built, because that URL embeds it.
             await GetPocketCodeTask();
-            GetUserAuthorization();
+            // Without a code (the request was refused), the sign-in page is not shown.
+            if (_code != null)
+                GetUserAuthorization();
         }
 
         /// <summary>
@@ -155,7 +157,8 @@ namespace OAuth20_MVVM.ViewModel
                     var response = await client.SendAsync(request);
 
                     // For a body like "code=abc", the part after the first '=' is kept: "abc".
-                    _code = (await response.Content.ReadAsStringAsync()).Split('=')[1];
+                    // A refused request (bad key, server error) leaves no code.
+                    _code = response.IsSuccessStatusCode ? (await response.Content.ReadAsStringAsync()).Split('=')[1] : null;
                 }
             }
         }
