@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -206,7 +207,7 @@ namespace OAuth20_MVVM.ViewModel
 
             // Setting Username also refreshes AuthenticatedMessage, e.g. "Welcome bob".
             if (!string.IsNullOrEmpty(username) && username.Contains("username"))
-                Username = username.Split('=')[1];
+                Username = WebUtility.UrlDecode(username.Split('=')[1]);
         }
     }
 }

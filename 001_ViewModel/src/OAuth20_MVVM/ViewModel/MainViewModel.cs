@@ -3,6 +3,7 @@ using GalaSoft.MvvmLight.Command;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using Windows.Security.Authentication.Web;
 using System.Threading.Tasks;
@@ -222,7 +223,7 @@ namespace OAuth20_MVVM.ViewModel
 
             if (!string.IsNullOrEmpty(username) && username.Contains("username"))
             {
-                Username = username.Split('=')[1];
+                Username = WebUtility.UrlDecode(username.Split('=')[1]);
             }
         }
 
