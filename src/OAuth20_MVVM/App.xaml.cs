@@ -1,13 +1,13 @@
 using System;
 using System.Diagnostics;
-using global::Windows.ApplicationModel;
-using global::Windows.ApplicationModel.Activation;
-using global::Windows.UI.Xaml;
-using global::Windows.UI.Xaml.Controls;
+using Windows.ApplicationModel;
+using Windows.ApplicationModel.Activation;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Controls;
 
 namespace OAuth20_MVVM
 {
-    public sealed partial class App : global::Windows.UI.Xaml.Application
+    public sealed partial class App : Application
     {
         public App()
         {
@@ -20,20 +20,20 @@ namespace OAuth20_MVVM
         {
             // Do not repeat app initialization when already running, just ensure that
             // the window is active
-            if (global::System.Diagnostics.Debugger.IsAttached)
+            if (Debugger.IsAttached)
             {
                 // Shows the frame-rate overlay only while a debugger is attached.
                 this.DebugSettings.EnableFrameRateCounter = true;
             }
 
             // A Frame already set as window content is reused, so relaunching keeps its pages.
-            Frame rootFrame = global::Windows.UI.Xaml.Window.Current.Content as Frame;
+            Frame rootFrame = Window.Current.Content as Frame;
             if (rootFrame == null)
             {
                 rootFrame = new Frame();
                 rootFrame.CacheSize = 1;
 
-                global::Windows.UI.Xaml.Window.Current.Content = rootFrame;
+                Window.Current.Content = rootFrame;
             }
 
             if (rootFrame.Content == null)
@@ -46,21 +46,21 @@ namespace OAuth20_MVVM
                 }
             }
 
-            global::Windows.UI.Xaml.Window.Current.Activate();
+            Window.Current.Activate();
         }
 
         protected override void OnActivated(IActivatedEventArgs e)
         {
             // The sign-in result goes to the shown page's view model.
             var continuation = e as WebAuthenticationBrokerContinuationEventArgs;
-            var page = (global::Windows.UI.Xaml.Window.Current.Content as Frame)?.Content as Page;
+            var page = (Window.Current.Content as Frame)?.Content as Page;
             var continuable = page?.DataContext as IWebAuthenticationContinuable;
             if (continuation != null && continuable != null)
             {
                 continuable.ContinueWebAuthentication(continuation);
             }
 
-            global::Windows.UI.Xaml.Window.Current.Activate();
+            Window.Current.Activate();
         }
 
         private void OnSuspending(object sender, SuspendingEventArgs e)
